@@ -536,20 +536,23 @@ namespace KNmPstdfBD
             // Builds a new channel with the last stored address values, then replays the stored
             // login on it.
             Set_Appserver(g_valueA,g_valueB);
-            // A login result of 1 is turned into a COMException carrying the error text returned
-            // by the login. Any other result lets the retry go ahead.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A login result of 1, or the 0 with 0 as data that ProgramLogin returns on a lost link
+            // or a timeout, is turned into a COMException carrying the login's error text. Any
+            // other result lets the retry go ahead.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);; 
         }
 
         /// <summary>
-        /// The two values are kept so that later reconnects reuse them. Calling this again drops
-        /// the old channel reference without closing it.
+        /// The two values are kept so that later reconnects reuse them. Calling this again aborts
+        /// the old channel before the new one is made.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((ICommunicationObject)com).Abort();
             com = new ServiceWrapper<KNmPstdfBD.ServiceReference.IKNmPstdfWCF>(valueA, valueB).Channel;
         }
 
