@@ -31,8 +31,8 @@ namespace KNmPstdfBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_serverAddress;
+        string g_serviceName;
         #region IAppServer Members
         /// <summary>
         /// This text is shown to the user when a timeout or lost link is not retried, so the user
@@ -535,7 +535,7 @@ namespace KNmPstdfBD
         {  
             // Builds a new channel with the last stored address values, then replays the stored
             // login on it.
-            Set_Appserver(g_valueA,g_valueB);
+            Set_Appserver(g_serverAddress,g_serviceName);
             // A login result of 1, or the 0 with 0 as data that ProgramLogin returns on a lost link
             // or a timeout, is turned into a COMException carrying the login's error text. Any
             // other result lets the retry go ahead.
@@ -547,13 +547,13 @@ namespace KNmPstdfBD
         /// The two values are kept so that later reconnects reuse them. Calling this again aborts
         /// the old channel before the new one is made.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
             if (com != null)
                 ((ICommunicationObject)com).Abort();
-            com = new ServiceWrapper<KNmPstdfBD.ServiceReference.IKNmPstdfWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmPstdfBD.ServiceReference.IKNmPstdfWCF>(serverAddress, serviceName).Channel;
         }
 
         #endregion Metodos Privados
