@@ -4,7 +4,6 @@ using Midas;
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 
 namespace KNmPstdfBD
 {
@@ -156,7 +155,7 @@ namespace KNmPstdfBD
             {
                 // A timeout is not retried here. The caller gets the type name followed by the
                 // re-login text.
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -184,7 +183,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -208,7 +207,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -232,7 +231,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -341,7 +340,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -369,7 +368,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -393,7 +392,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -423,7 +422,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -449,7 +448,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -474,7 +473,7 @@ namespace KNmPstdfBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -540,7 +539,7 @@ namespace KNmPstdfBD
             // or a timeout, is turned into a COMException carrying the login's error text. Any
             // other result lets the retry go ahead.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
-                throw new COMException(g_Txterror);; 
+                throw new COMException(g_Txterror);
         }
 
         /// <summary>
@@ -553,7 +552,7 @@ namespace KNmPstdfBD
             g_serviceName = serviceName;
             if (com != null)
                 ((ICommunicationObject)com).Abort();
-            com = new ServiceWrapper<KNmPstdfBD.ServiceReference.IKNmPstdfWCF>(serverAddress, serviceName).Channel;
+            com = new ServiceWrapper<IKNmPstdfWCF>(serverAddress, serviceName).Channel;
         }
 
         #endregion Metodos Privados
