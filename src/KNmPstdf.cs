@@ -84,7 +84,7 @@ namespace KNmPstdfBD
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
             object[] p;
-            if(Params is object[] && (!(Params is DBNull)))
+            if(Params is object[])
                 p = (object[])Params;
             else
             {
@@ -435,8 +435,7 @@ namespace KNmPstdfBD
             try
             {
                 object[] lDataIN = (object[])pDataIN;
-                int nResul = com.GenerarRMT(lDataIN);
-                return nResul;
+                return com.GenerarRMT(lDataIN);
             }
             catch (FaultException ex)
             {
